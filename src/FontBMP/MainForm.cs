@@ -68,6 +68,12 @@ namespace FontBMP
 		private System.Windows.Forms.CheckBox chkAdjust;
 		private System.Windows.Forms.CheckBox chkMargin;
 
+		[STAThread]
+		static void Main()
+		{
+			Application.Run(new MainForm());
+		}
+
 		public MainForm()
 		{
 			//
@@ -710,6 +716,65 @@ namespace FontBMP
 		public static extern bool DeleteObject(IntPtr hgdiobj);
 		[DllImport("gdi32.dll", CharSet=CharSet.Unicode)]
 		public static extern bool GetTextMetrics(IntPtr hdc, ref TEXTMETRIC lptm);
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct POINT
+		{
+			public int x;
+			public int y;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct GLYPHMETRICS
+		{
+			public uint gmBlackBoxX;
+			public uint gmBlackBoxY;
+			public POINT gmptGlyphOrigin;
+			public short gmCellIncX;
+			public short gmCellIncY;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct FIXED
+		{
+			public ushort fract;
+			public short value;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct MAT2
+		{
+			public FIXED eM11;
+			public FIXED eM12;
+			public FIXED eM21;
+			public FIXED eM22;
+		}
+
+		// TEXTMETRICW, as the imports use CharSet.Unicode.
+		[StructLayout(LayoutKind.Sequential, CharSet=CharSet.Unicode)]
+		public struct TEXTMETRIC
+		{
+			public int tmHeight;
+			public int tmAscent;
+			public int tmDescent;
+			public int tmInternalLeading;
+			public int tmExternalLeading;
+			public int tmAveCharWidth;
+			public int tmMaxCharWidth;
+			public int tmWeight;
+			public int tmOverhang;
+			public int tmDigitizedAspectX;
+			public int tmDigitizedAspectY;
+			public char tmFirstChar;
+			public char tmLastChar;
+			public char tmDefaultChar;
+			public char tmBreakChar;
+			public byte tmItalic;
+			public byte tmUnderlined;
+			public byte tmStruckOut;
+			public byte tmPitchAndFamily;
+			public byte tmCharSet;
+		}
 		#endregion
 
 		#region フォントの取得・画像の生成
