@@ -997,7 +997,7 @@ namespace FontBMP
 			int cw = 0;
 			int ch = 0;
 			TEXTMETRIC tm = new TEXTMETRIC();
-			string[] split = letters.Split(new string[]{"\r\n"}, 
+			string[] split = letters.Split(new string[]{"\r\n", "\n"}, 
 				StringSplitOptions.RemoveEmptyEntries);
 			ch = split.Length;
 			foreach(string line in split)
