@@ -808,10 +808,12 @@ namespace FontBMP
 			// サイズを取得
 			int dwSize = (int)GetGlyphOutline(hdc, c, 6, //GGO_GRAY8_BITMAP
 				out gm, 0, IntPtr.Zero, ref mat);
+			// GDI_ERROR (0xFFFFFFFF) reads as -1 here
+			if (dwSize < 0) return;
 			// サイズ分のメモリを確保
 			IntPtr ptr = Marshal.AllocHGlobal(dwSize);
 			// ビットマップを取得
-			if (GetGlyphOutline(hdc, c, 6, //GGO_GRAY8_BITMAP
+			if ((int)GetGlyphOutline(hdc, c, 6, //GGO_GRAY8_BITMAP
 				out gm, (uint)dwSize,
 				ptr, ref mat) < 0)
 			{
@@ -1042,6 +1044,7 @@ namespace FontBMP
 						imgGrp.DrawImage(img, 0, 0);
 					}
 					img.Dispose();
+					imgGrp.Dispose();
 
 					this.ColBuf = new byte[tw*th*4];
 					System.Drawing.Imaging.BitmapData srcd = 
@@ -1091,6 +1094,8 @@ namespace FontBMP
 			// is released.
 			DeleteObject(SelectObject(hdc, beff));
 			grp.ReleaseHdc();
+			grp.Dispose();
+			font.Dispose();
 
 			// ビットマップに流し込む
 			System.Drawing.Imaging.BitmapData bmpd = 
@@ -1104,7 +1109,7 @@ namespace FontBMP
 
 			// プレビューに転送
 			PW.picPreview.Size = src.Size;
-			PW.picPreview.Image = src;
+			using(PW.picPreview.Image) PW.picPreview.Image = src;
 			if(!PW.Visible) PW.Show(this);
 
 			// ファイル保存あればファイルに保存
@@ -1148,6 +1153,9 @@ namespace FontBMP
 			}
 			DeleteObject(SelectObject(hdc, beff));
 			grp.ReleaseHdc();
+			grp.Dispose();
+			dummy.Dispose();
+			font.Dispose();
 			return new System.Drawing.Size(cd, tm.tmHeight);
 		}
 		#endregion
@@ -1241,7 +1249,8 @@ namespace FontBMP
 			{
 				string f = this.openFileDialog1.FileName;
 				this.lblImage.Text = f;
-				this.picImage.Image = Image.FromFile(f);
+				using(this.picImage.Image)
+				using(Image img = Image.FromFile(f)) this.picImage.Image = new Bitmap(img);
 			}
 		}
 		#endregion

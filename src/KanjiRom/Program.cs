@@ -20,12 +20,12 @@ namespace fontbmp
 
             // The whole argument is compared case-insensitively, so a path that includes a
             // directory matches neither name and nothing is done.
-            if (args[0].ToUpper() == "KANJI1.ROM")
+            if (args[0].ToUpperInvariant() == "KANJI1.ROM")
             {
                 kanji1(args[0]);
             }
 
-            if (args[0].ToUpper() == "KANJI2.ROM")
+            if (args[0].ToUpperInvariant() == "KANJI2.ROM")
             {
                 kanji2(args[0]);
             }
