@@ -50,14 +50,12 @@ namespace fontbmp
                 return;
             }
 
-            byte[] cg = (File.ReadAllBytes(rom));
-
-            Bitmap _bmp;
+            byte[] cg = File.ReadAllBytes(rom);
 
             // Width 1024 = 64 full-width glyphs * 16 px. Height 1104 = 144 (9 half-width rows *
             // 16) + 960 (60 full-width rows * 16). Pixels that are never set keep the new bitmap's
             // zero value, which shows as black.
-            _bmp = new Bitmap(1024, 1104, PixelFormat.Format32bppRgb);
+            Bitmap bmp = new Bitmap(1024, 1104, PixelFormat.Format32bppRgb);
             int i = 0;
             // Half-width block: 9 rows of 64 glyphs, 16 bytes each, one byte per scan line. That
             // is 9*64*16 = 9216 = 0x2400 bytes, which is where the full-width block starts. These
@@ -72,35 +70,35 @@ namespace fontbmp
                         // drawn, in white.
                         if ((cg[j * 0x400 + k * 16 + m] & 0x80) != 0)
                         {
-                            _bmp.SetPixel(k * 8, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 8, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x400 + k * 16 + m] & 0x40) != 0)
                         {
-                            _bmp.SetPixel(k * 8 + 1, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 8 + 1, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x400 + k * 16 + m] & 0x20) != 0)
                         {
-                            _bmp.SetPixel(k * 8 + 2, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 8 + 2, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x400 + k * 16 + m] & 0x10) != 0)
                         {
-                            _bmp.SetPixel(k * 8 + 3, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 8 + 3, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x400 + k * 16 + m] & 0x8) != 0)
                         {
-                            _bmp.SetPixel(k * 8 + 4, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 8 + 4, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x400 + k * 16 + m] & 0x4) != 0)
                         {
-                            _bmp.SetPixel(k * 8 + 5, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 8 + 5, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x400 + k * 16 + m] & 0x2) != 0)
                         {
-                            _bmp.SetPixel(k * 8 + 6, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 8 + 6, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x400 + k * 16 + m] & 0x1) != 0)
                         {
-                            _bmp.SetPixel(k * 8 + 7, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 8 + 7, j * 16 + m, Color.White);
                         }
                         // Counts every byte read so the full-width loop can stop at the end of the
                         // file.
@@ -129,76 +127,76 @@ namespace fontbmp
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2] & 0x80) != 0)
                         {
-                            _bmp.SetPixel(k * 16, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2] & 0x40) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 1, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 1, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2] & 0x20) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 2, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 2, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2] & 0x10) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 3, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 3, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2] & 0x8) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 4, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 4, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2] & 0x4) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 5, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 5, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2] & 0x2) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 6, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 6, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2] & 0x1) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 7, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 7, 144 + j * 16 + m, Color.White);
                         }
 
                         // The second byte of the scan line gives pixels 8-15, again with bit 7 on
                         // the left.
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2 + 1] & 0x80) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 8, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 8, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2 + 1] & 0x40) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 9, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 9, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2 + 1] & 0x20) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 10, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 10, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2 + 1] & 0x10) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 11, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 11, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2 + 1] & 0x8) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 12, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 12, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2 + 1] & 0x4) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 13, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 13, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2 + 1] & 0x2) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 14, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 14, 144 + j * 16 + m, Color.White);
                         }
                         if ((cg[0x2400 + j * 0x800 + k * 0x20 + m * 2 + 1] & 0x1) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 15, 144 + j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 15, 144 + j * 16 + m, Color.White);
                         }
                         i += 2;
                     }
                 }
             }
-            _bmp.Save("kanji1.bmp");
+            bmp.Save("kanji1.bmp");
         }
 
         /// <summary>
@@ -218,13 +216,10 @@ namespace fontbmp
                 return;
             }
 
-            byte[] cg = (File.ReadAllBytes(rom));
+            byte[] cg = File.ReadAllBytes(rom);
 
-            Bitmap _bmp;
-
-            _bmp = new Bitmap(1024, 1024, PixelFormat.Format32bppRgb);
+            Bitmap bmp = new Bitmap(1024, 1024, PixelFormat.Format32bppRgb);
             int i = 0;
-            i = 0;
             // 64 rows * 64 glyphs * 32 bytes = 131072, so this layout reads the whole file exactly
             // and fills the 1024x1024 image.
             for (int j = 0; j < 64; j++)
@@ -235,68 +230,68 @@ namespace fontbmp
                     {
                         if ((cg[j * 0x800 + k * 0x20 + m*2] & 0x80) != 0)
                         {
-                            _bmp.SetPixel(k * 16, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2] & 0x40) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 1, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 1, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2] & 0x20) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 2, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 2, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2] & 0x10) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 3, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 3, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2] & 0x8) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 4, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 4, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2] & 0x4) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 5, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 5, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2] & 0x2) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 6, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 6, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2] & 0x1) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 7, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 7, j * 16 + m, Color.White);
                         }
 
                         if ((cg[j * 0x800 + k * 0x20 + m*2+1] & 0x80) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 8, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 8, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2+1] & 0x40) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 9, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 9, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2+1] & 0x20) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 10, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 10, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2+1] & 0x10) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 11, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 11, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2+1] & 0x8) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 12, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 12, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2+1] & 0x4) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 13, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 13, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2+1] & 0x2) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 14, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 14, j * 16 + m, Color.White);
                         }
                         if ((cg[j * 0x800 + k * 0x20 + m*2+1] & 0x1) != 0)
                         {
-                            _bmp.SetPixel(k * 16 + 15, j * 16 + m, Color.White);
+                            bmp.SetPixel(k * 16 + 15, j * 16 + m, Color.White);
                         }
                         i+=2;
                     }
@@ -306,7 +301,7 @@ namespace fontbmp
             // Prints the byte count. It is always 131072 here, because the file length was checked
             // and the loops have fixed bounds.
             Console.WriteLine(i);
-            _bmp.Save("kanji2.bmp");
+            bmp.Save("kanji2.bmp");
         }
 
     }
