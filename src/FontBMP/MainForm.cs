@@ -948,7 +948,7 @@ namespace FontBMP
 								// Half-width of the circle at row yy, so the search covers a disc
 								// rather than a square. Example: OutlineSize 3, one row away gives
 								// len 2.
-								int len = (int)Math.Sqrt((double)(OutlineSize*OutlineSize-(yy-y)*(yy-y)));
+								int len = (int)Math.Sqrt(OutlineSize*OutlineSize-(yy-y)*(yy-y));
 								for(int xx = x-len; xx <= x+len; xx++)
 								{
 									if(k >= 255) break;
@@ -1067,7 +1067,7 @@ namespace FontBMP
 			// The font is selected into a GDI device context because GetGlyphOutline and
 			// GetTextMetrics work on an HDC, not on a GDI+ Font.
 			IntPtr hdc = grp.GetHdc();
-			Font font = new Font(this.cmbFont.Text, (float)(float)this.numFontSize.Value);
+			Font font = new Font(this.cmbFont.Text, (float)this.numFontSize.Value);
 			IntPtr beff = SelectObject(hdc, font.ToHfont());
 			// テキストメトリックを取得
 			GetTextMetrics(hdc, ref tm);
@@ -1075,7 +1075,7 @@ namespace FontBMP
 			{
 				for(int x = 0; x < cw; x++)
 				{
-					char w = (x < split[y].Length ? split[y].ToCharArray()[x] : ' ');
+					char w = (x < split[y].Length ? split[y][x] : ' ');
 					GetLetterBitmap(hdc, w, targetBit, tw, th, ref tm);
 					for(int yy = 0; yy < th; yy++)
 					{
@@ -1134,7 +1134,7 @@ namespace FontBMP
 			Bitmap dummy = new Bitmap(1, 1);
 			Graphics grp = Graphics.FromImage(dummy);
 			IntPtr hdc = grp.GetHdc();
-			Font font = new Font(this.cmbFont.Text, (float)(float)this.numFontSize.Value);
+			Font font = new Font(this.cmbFont.Text, (float)this.numFontSize.Value);
 			IntPtr beff = SelectObject(hdc, font.ToHfont());
 			GetTextMetrics(hdc, ref tm);
 			GLYPHMETRICS gm = new GLYPHMETRICS();
