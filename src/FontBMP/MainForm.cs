@@ -679,7 +679,7 @@ namespace FontBMP
 			this.MaximizeBox = false;
 			this.Name = "MainForm";
 			this.Text = "フォントから画像生成ツール FontBMP v2.1";
-			this.Load += new System.EventHandler(this.Form1_Load);
+			this.Load += new System.EventHandler(this.MainForm_Load);
 			((System.ComponentModel.ISupportInitialize)(this.numFontSize)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.numWidth)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.numHeight)).EndInit();
@@ -778,7 +778,7 @@ namespace FontBMP
 		#endregion
 
 		#region フォントの取得・画像の生成
-		private void Form1_Load(object sender, System.EventArgs e)
+		private void MainForm_Load(object sender, System.EventArgs e)
 		{
 			foreach (System.Drawing.FontFamily ff in System.Drawing.FontFamily.Families) 
 			{
@@ -1068,7 +1068,7 @@ namespace FontBMP
 			// GetTextMetrics work on an HDC, not on a GDI+ Font.
 			IntPtr hdc = grp.GetHdc();
 			Font font = new Font(this.cmbFont.Text, (float)this.numFontSize.Value);
-			IntPtr beff = SelectObject(hdc, font.ToHfont());
+			IntPtr oldFont = SelectObject(hdc, font.ToHfont());
 			// テキストメトリックを取得
 			GetTextMetrics(hdc, ref tm);
 			for(int y = 0; y < ch; y++)
@@ -1092,7 +1092,7 @@ namespace FontBMP
 			}
 			// Puts the previous object back and deletes the HFONT made by ToHfont before the HDC
 			// is released.
-			DeleteObject(SelectObject(hdc, beff));
+			DeleteObject(SelectObject(hdc, oldFont));
 			grp.ReleaseHdc();
 			grp.Dispose();
 			font.Dispose();
@@ -1129,13 +1129,13 @@ namespace FontBMP
 		{
 			TEXTMETRIC tm = new TEXTMETRIC();
 			string letters = this.txtLetters.Text;
-			int cd = 0;
+			int maxWidth = 0;
 
 			Bitmap dummy = new Bitmap(1, 1);
 			Graphics grp = Graphics.FromImage(dummy);
 			IntPtr hdc = grp.GetHdc();
 			Font font = new Font(this.cmbFont.Text, (float)this.numFontSize.Value);
-			IntPtr beff = SelectObject(hdc, font.ToHfont());
+			IntPtr oldFont = SelectObject(hdc, font.ToHfont());
 			GetTextMetrics(hdc, ref tm);
 			GLYPHMETRICS gm = new GLYPHMETRICS();
 			MAT2 mat = new MAT2();
@@ -1149,14 +1149,14 @@ namespace FontBMP
 				// サイズを取得
 				GetGlyphOutline(hdc, c, 0, //GGO_METRICS
 					out gm, 0, IntPtr.Zero, ref mat);
-				if(cd < gm.gmCellIncX) cd = gm.gmCellIncX;
+				if(maxWidth < gm.gmCellIncX) maxWidth = gm.gmCellIncX;
 			}
-			DeleteObject(SelectObject(hdc, beff));
+			DeleteObject(SelectObject(hdc, oldFont));
 			grp.ReleaseHdc();
 			grp.Dispose();
 			dummy.Dispose();
 			font.Dispose();
-			return new System.Drawing.Size(cd, tm.tmHeight);
+			return new System.Drawing.Size(maxWidth, tm.tmHeight);
 		}
 		#endregion
 
